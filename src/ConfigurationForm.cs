@@ -32,8 +32,8 @@ namespace LorneLin {
         }
 
         private void create_Click(object sender, EventArgs e) {
-            if (nameBox.Text == "" || !desk_manager.CreateDesktop(nameBox.Text)) {
-                MessageBox.Show("The name \"" + nameBox.Text + "\" is empty or already in use.");
+            if (!desk_manager.CreateDesktop(nameBox.Text)) {
+                MessageBox.Show("The name \"" + nameBox.Text + "\" is already in use.");
                 return;
             }
             treeView.ExpandAll();
