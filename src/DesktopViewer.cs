@@ -152,6 +152,9 @@ namespace LorneLin {
                 mviewF.DrawDesktops();
             }
 
+            // A form shown with ShowDialog is not disposed when it closes.
+            dragPreview.Dispose();
+
             // Focus is returned to the form containing the viewers once the modal preview has
             // closed.
             this.Parent.Focus();
@@ -204,6 +207,11 @@ namespace LorneLin {
         }
 
         private void DesktopViewer_DoubleClick(object sender, EventArgs e) {
+            // A viewer built without a desktop has nothing to switch to.
+            if (desk == null) {
+                return;
+            }
+
             // Switching desktops ends the overview, so the form is closed right after.
             desk.OwnerManager.SetActiveDesktop(desk.Name, false);
             mviewF.Close();
@@ -233,8 +241,11 @@ namespace LorneLin {
                     // if desktop has wallpaper, show that
                     if (desk.WallPaper != null && desk.WallPaper != "" &&
                         SettingsManager.ShowDesksImagesinMultiView) {
-                        // Image.FromFile keeps the file open for as long as the image lives.
-                        Image = Image.FromFile(desk.WallPaper);
+                        // Image.FromFile keeps the file open for as long as the image lives, so a
+                        // copy is shown and the file's image is disposed at once.
+                        using (Image wallpaper = Image.FromFile(desk.WallPaper)) {
+                            Image = new Bitmap(wallpaper);
+                        }
                     }
                 } else if (mviewF.MultiviewMode == MultiviewMode.Snap) {
                     // Show previously captured desktop image.

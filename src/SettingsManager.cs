@@ -11,6 +11,7 @@ namespace LorneLin
     using System.Windows.Forms;
     using System.Xml;
     using System.Drawing;
+    using System.Globalization;
 
     /// <summary>
     /// Reads and writes config.xml beside the executable, holding the desktops first and the
@@ -50,9 +51,9 @@ namespace LorneLin
                 // With no resolver, external DTDs and entities referenced by the file are not
                 // fetched.
                 xdoc.XmlResolver = null;
-                StreamReader sreader = new StreamReader(filepath);
-                xdoc.LoadXml(sreader.ReadToEnd());
-                sreader.Close();
+                // The reader is closed also when the file is not well-formed XML.
+                using (StreamReader sreader = new StreamReader(filepath))
+                    xdoc.LoadXml(sreader.ReadToEnd());
                 XmlElement xelement = xdoc.DocumentElement;
 
                 //Load the Desktops
@@ -89,8 +90,8 @@ namespace LorneLin
                         if (keycode.Length == 1)
                         {
                             // A one-character key code is taken as its character code, so "A"
-                            // becomes 65, which is Keys.A. A name not listed below leaves
-                            // Keys.None.
+                            // becomes 65, which is Keys.A. Longer names not listed below are
+                            // parsed as Keys names; an unknown one leaves Keys.None.
                             int _keycode = (byte)keycode[0];
                             key = (Keys)_keycode;
                         }
@@ -126,6 +127,7 @@ namespace LorneLin
                                 case "NumPad7": key = Keys.NumPad7; break;
                                 case "NumPad8": key = Keys.NumPad8; break;
                                 case "NumPad9": key = Keys.NumPad9; break;
+                                default: Enum.TryParse(keycode, out key); break;
                             }
                         }
 
@@ -142,8 +144,12 @@ namespace LorneLin
                         case "Stretch": desk.WallPaperStyle = WallPaperStyle.Stretch; break;
                     }
 
-                    // Reads back the value written from Color.Name.
+                    // Reads back the value written from Color.Name: a colour's name, or its ARGB
+                    // value in hex when it has no name.
                     desk.BackColor =  Color.FromName(bkcolor);
+                    int argb;
+                    if (!desk.BackColor.IsKnownColor && int.TryParse(bkcolor, NumberStyles.HexNumber, null, out argb))
+                        desk.BackColor = Color.FromArgb(argb);
 
                     // Activates a desktop only while the manager holds exactly one.
                     if (desk_manager.Count == 1)
@@ -220,9 +226,8 @@ namespace LorneLin
            {
                XmlDocument xdoc = new XmlDocument();
                xdoc.XmlResolver = null;
-               StreamReader sreader = new StreamReader(filepath);
-               xdoc.LoadXml(sreader.ReadToEnd());
-               sreader.Close();
+               using (StreamReader sreader = new StreamReader(filepath))
+                   xdoc.LoadXml(sreader.ReadToEnd());
                XmlElement xelement = xdoc.DocumentElement;
 
                //Load the Desktops
@@ -269,6 +274,8 @@ namespace LorneLin
                    }
                }
 
+               // With LoadConfigFile off, ExecuteSettings creates no desktop, so "Desk 0" is kept.
+               hasdeclaredDesktops = hasdeclaredDesktops && LoadConfigFile;
            }
            catch (Exception ex)
            {
@@ -292,18 +299,14 @@ namespace LorneLin
        public void SaveSettings(string path)
        {
 
-           // With LoadConfigFile off, nothing is saved either, so the file keeps the contents that
-           // turned it off.
-           if (!LoadConfigFile)
-               return;
-
            // The name is always taken relative to the executable's folder, even if a full path is
            // passed.
            path = Path.GetDirectoryName(Application.ExecutablePath) + "\\" + path;
            // FileMode.Create truncates an existing file. If writing fails midway, the file is left
            // partial.
            FileStream fs = new FileStream(path, FileMode.Create);
-
+           try
+           {
            XmlWriterSettings wsettges = new XmlWriterSettings();
            // With the declaration omitted, WriteStartDocument below writes nothing visible but
            // still lets the writer check the document structure.
@@ -333,7 +336,8 @@ namespace LorneLin
                            writer.WriteEndElement();
 
                            writer.WriteStartElement("BackgroundColor");
-                               // Color.Name gives the value that Color.FromName reads on load.
+                               // Color.Name gives the colour's name, or its ARGB value in hex
+                               // when it has none; the loader reads both.
                                writer.WriteString(desk.BackColor.Name);
                            writer.WriteEndElement();
 
@@ -405,8 +409,13 @@ namespace LorneLin
            writer.WriteEndDocument();
            writer.Flush();
            writer.Close();
-           // The stream is closed after the writer so that buffered output reaches the file first.
-           fs.Close();
+           }
+           finally
+           {
+               // The stream is closed after the writer so that buffered output reaches the file
+               // first, and also when writing fails, so that the file is not left open.
+               fs.Close();
+           }
 
        }
 

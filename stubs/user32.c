@@ -305,14 +305,19 @@ int SetSysColors(int count, const int *elements, const int *colors)
     return 1;
 }
 
-/* The X keysym of the Windows virtual-key codes that config.xml can name. */
+/* The X keysym of a Windows virtual-key code; keys not listed here are not grabbed. */
 static KeySym keysym_of(unsigned int vk)
 {
     if (vk >= 'A' && vk <= 'Z') return XK_a + (vk - 'A');
     if (vk >= '0' && vk <= '9') return XK_0 + (vk - '0');
     if (vk >= 0x70 && vk <= 0x7B) return XK_F1 + (vk - 0x70);
     if (vk >= 0x60 && vk <= 0x69) return XK_KP_0 + (vk - 0x60);
+    if (vk >= 0x25 && vk <= 0x28) return XK_Left + (vk - 0x25);
     switch (vk) {
+    case 0x09: return XK_Tab;
+    case 0x0D: return XK_Return;
+    case 0x1B: return XK_Escape;
+    case 0x20: return XK_space;
     case 0x21: return XK_Prior;
     case 0x22: return XK_Next;
     case 0x23: return XK_End;

@@ -78,6 +78,8 @@ namespace LorneLin.Tests {
             DesktopManager desk_manager = NewManager();
             Assert.True(desk_manager.CreateDesktop("Work"));
             Assert.False(desk_manager.CreateDesktop("Work"));
+            desk_manager["Work"].BackColor = Color.FromArgb(1, 2, 3);
+            desk_manager["Work"].HotKey = new HotKey(false, true, false, Keys.D1);
             desk_manager.CreateDesktop("Temp");
             desk_manager.RenameDesktop("Work", "Play");
             desk_manager.RemoveDesktop("Temp");
@@ -95,7 +97,18 @@ namespace LorneLin.Tests {
             Assert.Equal(Keys.F2, home.HotKey.KeyPressed);
             Assert.Equal("Play", read_back[1].Name);
             Assert.Equal("Play", read_back[1].TreeNode.Text);
+            Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), read_back[1].BackColor.ToArgb());
+            Assert.Equal(Keys.D1, read_back[1].HotKey.KeyPressed);
             Assert.False(SettingsManager.AllowRestoreWindows);
+
+            // Turned off, the desktops are no longer loaded at the next start.
+            SettingsManager.LoadConfigFile = false;
+            read_back.settings_manager.SaveSettings();
+            SettingsManager.LoadConfigFile = true;
+            read_back = NewManager();
+            Assert.False(SettingsManager.LoadConfigFile);
+            Assert.Equal("Desk 0", read_back.ActiveDesktop.Name);
+            Assert.Equal(1, read_back.Count);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -58,6 +60,26 @@ namespace LorneLin.Tests {
 
                 Assert.True(desk_manager["Work"].ContainsWindow(hWnd));
                 Assert.Single(mviewF.Controls[1].Controls);
+            }
+        }
+
+        [Fact]
+        public void ADoubleClickOnAViewerSwitchesToItsDesktop() {
+            DesktopManager desk_manager = NewManager();
+            desk_manager.CreateDesktop("Work");
+
+            using (MultiviewForm mviewF = new MultiviewForm(desk_manager, MultiviewMode.Live)) {
+                // A viewer without a desktop ignores it.
+                DesktopViewer blank = new DesktopViewer(null, new Size(10, 10), new Size(10, 10), mviewF);
+                typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(blank, new object[] { EventArgs.Empty });
+
+                mviewF.Show();
+                Point work = mviewF.Controls[1].PointToScreen(new Point(10, 10));
+                Run("mousemove " + work.X + " " + work.Y + " click --repeat 2 --delay 80 1");
+
+                Assert.Equal("Work", desk_manager.ActiveDesktop.Name);
+                Assert.False(mviewF.Visible);
             }
         }
 

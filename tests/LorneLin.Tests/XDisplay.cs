@@ -24,6 +24,7 @@ namespace LorneLin.Tests {
         protected XDisplay() {
             File.Delete(ConfigPath);
             SettingsManager.AllowRestoreWindows = true;
+            SettingsManager.LoadConfigFile = true;
         }
 
         /// <summary>
