@@ -58,7 +58,7 @@ static Display *display(void)
 
 static void done(void)
 {
-    XFlush(dpy);
+    XSync(dpy, False);
     pthread_mutex_unlock(&lock);
 }
 
