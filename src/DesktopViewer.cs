@@ -20,7 +20,7 @@ namespace LorneLin {
         /// <summary>
         /// ToolTip object, which holds desktop tootip.
         /// </summary>
-        private ToolTip tiper;
+        private ToolTip toolTip;
         /// <summary>
         /// Initial container size
         /// </summary>
@@ -28,7 +28,7 @@ namespace LorneLin {
         /// <summary>
         /// Actual Size taken by the desktop on the system screen(s)
         /// </summary>
-        private Size AbsoluteSize;
+        private Size absoluteSize;
         /// <summary>
         /// holds the relative position of the DesktopViewer object on the form.
         /// </summary>
@@ -67,11 +67,11 @@ namespace LorneLin {
 
                     // Scales screen coordinates down to viewer coordinates. The multiplication
                     // comes before the division so that small ratios are not truncated to zero; an
-                    // AbsoluteSize of zero would throw.
-                    pbox.Width = (containerSize.Width * win.ScreenShot.Width) / AbsoluteSize.Width;
-                    pbox.Height = (containerSize.Height * win.ScreenShot.Height) / AbsoluteSize.Height;
-                    pbox.Top = (containerSize.Height * win.RECT.top) / AbsoluteSize.Height;
-                    pbox.Left = (containerSize.Width * win.RECT.left) / AbsoluteSize.Width;
+                    // absoluteSize of zero would throw.
+                    pbox.Width = (containerSize.Width * win.ScreenShot.Width) / absoluteSize.Width;
+                    pbox.Height = (containerSize.Height * win.ScreenShot.Height) / absoluteSize.Height;
+                    pbox.Top = (containerSize.Height * win.RECT.top) / absoluteSize.Height;
+                    pbox.Left = (containerSize.Width * win.RECT.left) / absoluteSize.Width;
 
                     // Make them resize if window is not miniture
                     if (!win.Minimized) {
@@ -84,7 +84,7 @@ namespace LorneLin {
                     pbox.Tag = win;
                     pbox.BackColor = Color.Transparent;
                     pbox.MouseDown += new MouseEventHandler(pbox_viewer_MouseDown);
-                    tiper.SetToolTip(pbox, win.Text + ". " + desk.Name);
+                    toolTip.SetToolTip(pbox, win.Text + ". " + desk.Name);
                     this.Controls.Add(pbox);
                 }
             }
@@ -109,10 +109,10 @@ namespace LorneLin {
                 // Restores the proportional layout from AddControlsFromDesktop, undoing
                 // ArrangePictureBoxs. Integer division truncates: with a 200 px wide viewer, a
                 // 1920 px desktop and a 960 px screenshot, the width is 200*960/1920 = 100.
-                pbox.Width = (containerSize.Width * ((Window)pbox.Tag).ScreenShot.Width) / AbsoluteSize.Width;
-                pbox.Height = (containerSize.Height * ((Window)pbox.Tag).ScreenShot.Height) / AbsoluteSize.Height;
-                pbox.Top = (containerSize.Height * ((Window)pbox.Tag).RECT.top) / AbsoluteSize.Height;
-                pbox.Left = (containerSize.Width * ((Window)pbox.Tag).RECT.left) / AbsoluteSize.Width;
+                pbox.Width = (containerSize.Width * ((Window)pbox.Tag).ScreenShot.Width) / absoluteSize.Width;
+                pbox.Height = (containerSize.Height * ((Window)pbox.Tag).ScreenShot.Height) / absoluteSize.Height;
+                pbox.Top = (containerSize.Height * ((Window)pbox.Tag).RECT.top) / absoluteSize.Height;
+                pbox.Left = (containerSize.Width * ((Window)pbox.Tag).RECT.left) / absoluteSize.Width;
             }
         }
 
@@ -225,12 +225,12 @@ namespace LorneLin {
 
             // Desktop viewer window size.
             this.Size = this.containerSize = containerSize;
-            this.AbsoluteSize = absoluteSize;
+            this.absoluteSize = absoluteSize;
 
             this.desk = desk;
             this.SizeMode = PictureBoxSizeMode.StretchImage;
 
-            tiper = new ToolTip();
+            toolTip = new ToolTip();
 
             // Add windows only if desktop is not null
             if (desk != null) {
@@ -252,7 +252,7 @@ namespace LorneLin {
                     Image = desk.ScreenShot;
                 }
 
-                tiper.SetToolTip(this, desk.Name);
+                toolTip.SetToolTip(this, desk.Name);
 
                 // show default image if no windows and no background images present.
                 if (this.Image == null) {
@@ -337,13 +337,13 @@ namespace LorneLin {
             innerSeparators = new List<PictureboxSeparator>(4);
             // Leaves room for the 3 px gap; the remaining 3 px stay unused. A 300x200 region gives
             // four 147x97 quadrants, at offsets 0 and 150 horizontally and 0 and 100 vertically.
-            Size seperatorSize = new Size((this.width - 6) / 2, (this.height - 6) / 2);
+            Size separatorSize = new Size((this.width - 6) / 2, (this.height - 6) / 2);
             // Order is top-left, bottom-left, top-right, bottom-right, which sets where index i %
             // 4 lands.
-            innerSeparators.Add(new PictureboxSeparator(this.left, this.top, seperatorSize.Width, seperatorSize.Height));
-            innerSeparators.Add(new PictureboxSeparator(this.left, this.top + seperatorSize.Height + 3, seperatorSize.Width, seperatorSize.Height));
-            innerSeparators.Add(new PictureboxSeparator(this.left + seperatorSize.Width + 3, this.top, seperatorSize.Width, seperatorSize.Height));
-            innerSeparators.Add(new PictureboxSeparator(this.left + seperatorSize.Width + 3, this.top + seperatorSize.Height + 3, seperatorSize.Width, seperatorSize.Height));
+            innerSeparators.Add(new PictureboxSeparator(this.left, this.top, separatorSize.Width, separatorSize.Height));
+            innerSeparators.Add(new PictureboxSeparator(this.left, this.top + separatorSize.Height + 3, separatorSize.Width, separatorSize.Height));
+            innerSeparators.Add(new PictureboxSeparator(this.left + separatorSize.Width + 3, this.top, separatorSize.Width, separatorSize.Height));
+            innerSeparators.Add(new PictureboxSeparator(this.left + separatorSize.Width + 3, this.top + separatorSize.Height + 3, separatorSize.Width, separatorSize.Height));
         }
 
         public void ArrangeWindows() {
