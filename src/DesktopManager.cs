@@ -19,7 +19,7 @@ namespace LorneLin
 		private static bool prepared = false;
 
 		// Desktop being displayed
-		private Desktop activeDestop;
+		private Desktop activeDesktop;
 
 		// Parent node in the Configuration Form's TreeView for Desktops
 		private TreeNode rootNode;
@@ -52,7 +52,7 @@ namespace LorneLin
 		{
 			get
 			{
-				return this.activeDestop;
+				return this.activeDesktop;
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace LorneLin
 				{
 					// Only the first desktop created through this overload becomes active; later
 					// ones are added without switching.
-					this.activeDestop = desktop;
+					this.activeDesktop = desktop;
 				}
 				
 				// Add the Desktop to the collection
@@ -305,19 +305,19 @@ namespace LorneLin
 		public void SetActiveDesktop( string deskName )
 		{
 			// Return if it is already the active one or it doesn't exist in the collection
-			if( this.activeDestop.Name == deskName || !this.ContainsDesktop(deskName) ) { return; }
+			if( this.activeDesktop.Name == deskName || !this.ContainsDesktop(deskName) ) { return; }
 
 			// Take a screenshot of the current active desktop
-			this.activeDestop.CaptureScreenShot();
+			this.activeDesktop.CaptureScreenShot();
 			
 			// Set the current active desktop as non active
-			this.activeDestop.SetInactive();
+			this.activeDesktop.SetInactive();
 			
 			// Change to the new active desktop
-			this.activeDestop = this.desktops[ deskName ];
+			this.activeDesktop = this.desktops[ deskName ];
 			
 			// Load the new active desktop
-			this.activeDestop.SetActive();
+			this.activeDesktop.SetActive();
 
 			// Update the MiniPreview Form
 			if( this.minipreviewF.Visible )
@@ -334,9 +334,9 @@ namespace LorneLin
 		public void SetActiveDesktop( string deskName, bool takeScreenShot )
 		{
 			// Return if it is already the active one or it doesn't exist in the collection
-			if( this.activeDestop.Name == deskName || !this.ContainsDesktop(deskName) )
+			if( this.activeDesktop.Name == deskName || !this.ContainsDesktop(deskName) )
 			{
-				// The active desktop is compared by name first, so activeDestop must not be null
+				// The active desktop is compared by name first, so activeDesktop must not be null
 				// when this is called.
 				return;
 			}
@@ -346,17 +346,17 @@ namespace LorneLin
 			{
 				// Skipping the screenshot leaves the outgoing desktop's preview as it was at its
 				// last capture.
-				this.activeDestop.CaptureScreenShot();
+				this.activeDesktop.CaptureScreenShot();
 			}
 			
 			// Set the current active desktop as non active
-			this.activeDestop.SetInactive();
+			this.activeDesktop.SetInactive();
 
 			// Change to the new active desktop
-			this.activeDestop = this.desktops[ deskName ];
+			this.activeDesktop = this.desktops[ deskName ];
 			
 			// Load the new active desktop
-			this.activeDestop.SetActive();
+			this.activeDesktop.SetActive();
 
 			// Update the MiniPreview Form
 			if( this.minipreviewF.Visible )
@@ -449,11 +449,11 @@ namespace LorneLin
 				rootNode.Nodes.Add( capture.TreeNode );
 
 				// Set desktop0 as active
-				this.activeDestop = capture;
+				this.activeDesktop = capture;
 
-				// With no desktop declared in settings, this is the only place activeDestop gets a
+				// With no desktop declared in settings, this is the only place activeDesktop gets a
 				// value; SetActiveDesktop dereferences it without a null check.
-				this.activeDestop.SetActive();
+				this.activeDesktop.SetActive();
 
 				// The screenshot is taken after SetActive so the preview shows the windows as they
 				// are once the desktop is loaded.
@@ -469,10 +469,9 @@ namespace LorneLin
 		/// </summary>
 		public DesktopManager( SettingsManager settings_manager )
 		{
-			// The passed-in SettingsManager is discarded: both the field and the parameter are
-			// replaced by a new instance bound to this manager, so settings loaded by the caller
-			// are not seen here.
-			this.settings_manager = settings_manager = new SettingsManager(this);
+			// The passed-in SettingsManager is discarded: the field is set to a new instance bound
+			// to this manager, so settings loaded by the caller are not seen here.
+			this.settings_manager = new SettingsManager(this);
 
 			desktops = new DesktopCollection();
 
