@@ -92,8 +92,7 @@ namespace LorneLin
                             // A one-character key code is taken as its character code, so "A"
                             // becomes 65, which is Keys.A. Longer names not listed below are
                             // parsed as Keys names; an unknown one leaves Keys.None.
-                            int _keycode = (byte)keycode[0];
-                            key = (Keys)_keycode;
+                            key = (Keys)(byte)keycode[0];
                         }
                         else
                         {
@@ -187,11 +186,9 @@ namespace LorneLin
 
                         case "defaultMviewBackColor":
                         {
-                            string _bkcolor = xpref.ChildNodes[0].InnerText;
                             // The value is a signed ARGB integer as written by ToArgb. For
                             // example, opaque black is -16777216 (0xFF000000).
-                            Color _color = Color.FromArgb(int.Parse(_bkcolor));
-                            defaultMviewBackColor = _color;
+                            defaultMviewBackColor = Color.FromArgb(int.Parse(xpref.ChildNodes[0].InnerText));
                         } break;
 
 
@@ -265,9 +262,7 @@ namespace LorneLin
 
                        case "defaultMviewBackColor":
                        {
-                           string _bkcolor = xpref.ChildNodes[0].InnerText;
-                           Color _color = Color.FromArgb(int.Parse(_bkcolor));
-                           defaultMviewBackColor = _color;
+                           defaultMviewBackColor = Color.FromArgb(int.Parse(xpref.ChildNodes[0].InnerText));
                        } break;
 
 
@@ -307,12 +302,12 @@ namespace LorneLin
            FileStream fs = new FileStream(path, FileMode.Create);
            try
            {
-           XmlWriterSettings wsettges = new XmlWriterSettings();
+           XmlWriterSettings writerSettings = new XmlWriterSettings();
            // With the declaration omitted, WriteStartDocument below writes nothing visible but
            // still lets the writer check the document structure.
-           wsettges.OmitXmlDeclaration = true;
+           writerSettings.OmitXmlDeclaration = true;
 
-           XmlWriter writer = XmlWriter.Create(fs, wsettges);
+           XmlWriter writer = XmlWriter.Create(fs, writerSettings);
            writer.WriteStartDocument();
            writer.WriteStartElement("ConfigRoot");
 
