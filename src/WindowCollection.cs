@@ -35,7 +35,6 @@ namespace LorneLin {
                 Window win = this[hWnd];
                 this.windows.Remove(win);
                 this.windows.Sort();
-                win = null;
             }
         }
 
